@@ -1,4 +1,4 @@
-using Config;
+using static Config;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;

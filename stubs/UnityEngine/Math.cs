@@ -136,7 +136,7 @@ namespace UnityEngine
         {
             float angle = (float)(radians * Mathf.Rad2Deg);
             angle = angle < 0 ? angle + 360 : angle;
-            return angle >= 360 ? angle - 360 : angle;
+            return angle >= 360 || angle == 0 ? 0 : angle;
         }
 
         public static Quaternion Euler(Vector3 euler)

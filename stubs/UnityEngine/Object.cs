@@ -164,7 +164,7 @@ namespace UnityEngine
         readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        internal Quaternion localRotation = Quaternion.identity;
 
         internal Transform()
         {

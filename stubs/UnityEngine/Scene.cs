@@ -29,11 +29,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A box of the given size about its centre, turned with its transform.
+    /// A box of the given size about its position, turned with its transform.
     /// </summary>
     public class Collider : Behaviour
     {
-        public Vector3 center;
         public Vector3 size = new Vector3(1, 1, 1);
     }
 
@@ -66,7 +65,7 @@ namespace UnityEngine
             foreach (var collider in GameObject.all.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Collider>()))
             {
                 var toLocal = Quaternion.Inverse(collider.transform.rotation);
-                float distance = Enter(toLocal * (origin - collider.transform.position) - collider.center, toLocal * direction, collider.size * 0.5f);
+                float distance = Enter(toLocal * (origin - collider.transform.position), toLocal * direction, collider.size * 0.5f);
                 if (collider.enabled && distance <= maxDistance && distance < nearest)
                 {
                     nearest = distance;

@@ -14,7 +14,7 @@ using Vuforia;
 
 public class Scene
 {
-    public const float Step = 1f / 30;
+    const float Step = 1f / 30;
     const string Usage = "commands: send OBJECT METHOD [ARG] | see TARGET [X Y Z] | lose TARGET | click NAME | slide NAME VALUE"
         + " | release NAME | drag DX DY | gyro X Y Z | wait SECONDS | show";
     static readonly string[] Named = { "send", "click", "slide", "release" };

@@ -62,11 +62,11 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             direction = direction.normalized;
             float nearest = float.MaxValue;
-            foreach (var collider in GameObject.all.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Collider>()))
+            foreach (var collider in GameObject.all.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Collider>()).Where(c => c.enabled))
             {
                 var toLocal = Quaternion.Inverse(collider.transform.rotation);
                 float distance = Enter(toLocal * (origin - collider.transform.position), toLocal * direction, collider.size * 0.5f);
-                if (collider.enabled && distance <= maxDistance && distance < nearest)
+                if (distance <= maxDistance && distance < nearest)
                 {
                     nearest = distance;
                     hitInfo.point = origin + direction * distance;

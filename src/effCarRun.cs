@@ -70,9 +70,9 @@ public class effCarRun: MonoBehaviour {
             
         }
         Debug.DrawLine(pos[0], pos[1],Color.red);
-        // Heading angle from wheel 0 to wheel 1; the 90 degree subtraction lines it up with the
-        // car's forward axis.
-        frontR = Mathf.Atan2(pos[1].x - pos[0].x, pos[1].y - pos[0].y) * Mathf.Rad2Deg;
+        // Heading angle from wheel 0 to wheel 1 in the ground plane; the 90 degree subtraction lines
+        // it up with the car's forward axis.
+        frontR = Mathf.Atan2(pos[1].x - pos[0].x, pos[1].z - pos[0].z) * Mathf.Rad2Deg;
         frontR = frontR - 90;
         // Side tilt from the height and z difference between wheel 0 and wheel 2. The lunPos order
         // must match these indices.

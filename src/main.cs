@@ -333,9 +333,11 @@ public class main : Singleton<main>
         // method.
         if (Application.platform == RuntimePlatform.Android)
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            jo.Call("UnityBackToAndroid", "msg");
+            using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                jo.Call("UnityBackToAndroid", "msg");
+            }
         }
     }
     /// <summary>

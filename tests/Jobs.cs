@@ -278,8 +278,9 @@ public class Jobs
         // Road 2 slopes up by 5 degrees about z: each wheel sits 1 (lunOffset) above its surface.
         float slope = (float)Math.Tan(5 * Math.PI / 180), top = 0.1f / (float)Math.Cos(5 * Math.PI / 180);
         Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(terrain.lunPos[i].position.x * slope + top + 1, terrain.lun[i].position.y, 3));
-        Assert.Equal(-5, terrain.frontR, 1);
-        Near(new Vector3(0, 355, 0), terrain.car.rotation.eulerAngles, 0);
+        // The wheels lie along x, so the slope leaves the heading at 0: the car does not swing.
+        Assert.Equal(0, terrain.frontR, 1);
+        Near(new Vector3(0, 0, 0), terrain.car.rotation.eulerAngles, 0);
 
         Run("click btn_modes1", "wait 1");
         Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(terrain.lunPos[i].position, terrain.lun[i].position));

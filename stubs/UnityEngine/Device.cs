@@ -63,7 +63,7 @@ namespace UnityEngine
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         readonly string javaName;
 
@@ -80,6 +80,11 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args)
         {
             Console.WriteLine("[Android] " + javaName + "." + methodName + "(" + string.Join(", ", args.Select(a => "\"" + a + "\"")) + ")");
+        }
+
+        // There is no Java side here, so there is no reference to release.
+        public void Dispose()
+        {
         }
     }
 

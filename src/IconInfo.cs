@@ -100,13 +100,13 @@ public class IconInfo : Singleton<IconInfo>
         // Every public field whose name starts with "icon_" is gathered by reflection, so a new
         // icon needs only a field with that prefix. The cast at the GetValue call throws if such a
         // field is not a GameObject.
-        FieldInfo[] fieldArr = Singleton<IconInfo>.Instance.GetType().GetFields();
+        FieldInfo[] fieldArr = IconInfo.Instance.GetType().GetFields();
         for(int i=0;i< fieldArr.Length;i++)
         {
             string fieldName = fieldArr[i].Name;
             if (fieldName.IndexOf("icon_")==0)
             {
-                GameObject b =(GameObject)fieldArr[i].GetValue(Singleton<IconInfo>.Instance);
+                GameObject b =(GameObject)fieldArr[i].GetValue(IconInfo.Instance);
                 // Add throws on a second Start, so this setup runs once per component.
                 dicGo.Add(fieldName,b);
                 // Unassigned fields still go in as null; later code checks each entry before use.

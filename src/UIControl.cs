@@ -62,9 +62,9 @@ public class UIControl : Singleton<UIControl>
         ShowBtn(btn_focus);
         // The button and its label come from cg_iconNameBtn at runtime, replacing any inspector
         // value.
-        btnIconName = Singleton<UIControl>.Instance.cg_iconNameBtn.GetComponent<Button>();
+        btnIconName = UIControl.Instance.cg_iconNameBtn.GetComponent<Button>();
         btnIconName.onClick.AddListener(showIconInfo);
-        btnIconNameText = Singleton<UIControl>.Instance.cg_iconNameBtn.GetComponentInChildren<Text>();
+        btnIconNameText = UIControl.Instance.cg_iconNameBtn.GetComponentInChildren<Text>();
         btn_bookBack.onClick.AddListener(bookBack);
     }
     void showIconInfo()
@@ -75,13 +75,13 @@ public class UIControl : Singleton<UIControl>
     void bookBack()
     {
         HideCg(cg_iconInfo);
-        Singleton<IconInfo>.Instance.hideFlash();
+        IconInfo.Instance.hideFlash();
     }
 
     public void ShowIconNameBtn(Button btn)
     {
         // The sprite name on the pressed button must be a dicNames key, or this throws.
-        btnIconNameText.text = Singleton<IconInfo>.Instance.dicNames[btn.image.sprite.name];
+        btnIconNameText.text = IconInfo.Instance.dicNames[btn.image.sprite.name];
         // Names longer than 10 characters shrink to fit the label.
         if (btnIconNameText.text.Length > 10)
         {
@@ -91,7 +91,7 @@ public class UIControl : Singleton<UIControl>
         {
             btnIconNameText.resizeTextForBestFit = false;
         }
-        bookTextIconName.text = Singleton<IconInfo>.Instance.dicNames[btn.image.sprite.name];
+        bookTextIconName.text = IconInfo.Instance.dicNames[btn.image.sprite.name];
         // The name popup appears where the pressed icon is.
         cg_iconNameBtn.transform.position = btn.transform.position;
 

@@ -18,9 +18,9 @@ public class effCarRun: MonoBehaviour {
     public GameObject[] road;
     public float frontR;
     public float sideR;
-    public UnityEngine.UI.Button[] btn_modes;
-    public UnityEngine.UI.Image img_modeHightlight;
-    public UnityEngine.UI.Text txt_modeName;
+    public Button[] btn_modes;
+    public Image img_modeHightlight;
+    public Text txt_modeName;
     
     public Vector3 lunOffset = new Vector3(0, 1, 0);
     Ray ray;
@@ -78,8 +78,7 @@ public class effCarRun: MonoBehaviour {
         // must match these indices.
         sideR = Mathf.Atan2(pos[2].z - pos[0].z, pos[2].y - pos[0].y) * Mathf.Rad2Deg;
         Vector3 toAngle = new Vector3(sideR, frontR, 0)* rScale;
-        Quaternion toQuaternion;
-        toQuaternion = new Quaternion();
+        Quaternion toQuaternion = new Quaternion();
         toQuaternion.eulerAngles = toAngle;
         car.rotation = Quaternion.Lerp(car.rotation, toQuaternion, Time.deltaTime * 5);
         earth.Rotate(Vector3.left, speed);
@@ -112,7 +111,7 @@ public class effCarRun: MonoBehaviour {
             img_modeHightlight.transform.position = btn_modes[idx].transform.position;
             for (int i = 0; i < road.Length; i++)
             {
-                int temp = i;
+                int roadIdx = i;
                 if (i == idx)
                 {
                     roadCollider[i].gameObject.SetActive(true);
@@ -125,9 +124,9 @@ public class effCarRun: MonoBehaviour {
                 {
                     roadCollider[i].gameObject.SetActive(false);
                     // The old roads start fading after 0.4 s and are deactivated when the fade
-                    // ends; temp keeps each callback tied to its own road.
+                    // ends; roadIdx keeps each callback tied to its own road.
                     road[i].GetComponent<Renderer>().material.DOFade(0, 0.5f).SetDelay(0.4f).OnComplete(() => {
-                        road[temp].SetActive(false);
+                        road[roadIdx].SetActive(false);
                     });
                 }
             }

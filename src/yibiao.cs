@@ -42,11 +42,11 @@ public class yibiao : Singleton<yibiao>
                 });
             }
         }
-        var temp = cg_iconNameBtn.GetComponent<Button>();
-        if (temp  !=null)
+        var btnIconName = cg_iconNameBtn.GetComponent<Button>();
+        if (btnIconName  !=null)
         {
             // Tapping the name popup opens the detail panel for the last chosen icon.
-            temp.onClick.AddListener(showIconInfo); ;
+            btnIconName.onClick.AddListener(showIconInfo);
         }
         btn_backToIcons.onClick.AddListener(backToIcons);
         btn_backToArScan.onClick.AddListener(backToArScan);
@@ -110,7 +110,7 @@ public class yibiao : Singleton<yibiao>
     }
     void backToArScan()
     {
-        UIControl.HideCg(UIControl.Instance.cg_iconInfo, 0); ;
+        UIControl.HideCg(UIControl.Instance.cg_iconInfo, 0);
         UIControl.HideCg(UIControl.Instance.cg_icon, 0.3f);
     }
 }

@@ -106,11 +106,11 @@ public class IconInfo : Singleton<IconInfo>
             string fieldName = fieldArr[i].Name;
             if (fieldName.IndexOf("icon_")==0)
             {
-                GameObject b =(GameObject)fieldArr[i].GetValue(IconInfo.Instance);
+                GameObject icon =(GameObject)fieldArr[i].GetValue(IconInfo.Instance);
                 // Add throws on a second Start, so this setup runs once per component.
-                dicGo.Add(fieldName,b);
+                dicGo.Add(fieldName,icon);
                 // Unassigned fields still go in as null; later code checks each entry before use.
-                list.Add(b);
+                list.Add(icon);
             }
         }
         arrGo = list.ToArray();
